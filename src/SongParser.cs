@@ -50,9 +50,9 @@ public class SongParser : MonoSingleton<SongParser>
     {
         JSONNode json = null;
 
-        if(inputField != null && File.Exists(Application.dataPath + "\\Resources\\" + inputField.text + ".txt"))
+        if(inputField != null && File.Exists(Path.Combine(Application.dataPath, "Resources", inputField.text + ".txt")))
         {
-            json = JSON.Parse(File.ReadAllText(Application.dataPath + "\\Resources\\" + inputField.text + ".txt"));
+            json = JSON.Parse(File.ReadAllText(Path.Combine(Application.dataPath, "Resources", inputField.text + ".txt")));
         }
 
         if(json == null)

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class IRVManager : MonoSingleton<IRVManager>
+{
+    public NetworkReachability CurrentNetStatus
+    {
+        get { return Application.internetReachability; }
+    }
+}
