@@ -31,7 +31,7 @@ public abstract class HostTest
     /// <summary>Picks the shipped song, closes the tutorial and presses start.</summary>
     protected string StartGame()
     {
-        return Run(PlaySong, "frames 2", "click PopupManager/PopupTutorial OnPressButtonOk", "start");
+        return Run("frames 1", PlaySong, "frames 2", "click PopupManager/PopupTutorial OnPressButtonOk", "start");
     }
 
     /// <summary>The world as a new run of the program finds it, with what was saved.</summary>
