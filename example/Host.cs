@@ -46,7 +46,7 @@ public class Host
         {
             output.AddRange(Execute(args));
         }
-        catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException)
+        catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException || e is InvalidCastException)
         {
             output.Add("cannot: " + e.Message);
         }
@@ -132,10 +132,10 @@ public class Host
     private static void Drag(GameObject go, float distance)
     {
         EventTrigger trigger = go.GetComponent<EventTrigger>() ?? throw new ArgumentException("no drag on " + go.name);
-        trigger.OnBeginDrag(new PointerEventData());
+        Engine.Call(trigger, "OnBeginDrag", new PointerEventData());
         var moved = new PointerEventData { position = new Vector2(distance, distance), delta = new Vector2(distance, distance) };
-        trigger.OnDrag(moved);
-        trigger.OnEndDrag(moved);
+        Engine.Call(trigger, "OnDrag", moved);
+        Engine.Call(trigger, "OnEndDrag", moved);
     }
 
     private static GameManager Game { get { return UnityEngine.Object.FindObjectOfType<GameManager>(); } }

@@ -221,8 +221,9 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Copies a hierarchy as Instantiate does: serialised fields of the game's components, all
-        /// the state of the engine's own, references into the hierarchy pointed at the copies.
+        /// Copies a hierarchy as Instantiate does: the public fields of the game's components (what
+        /// Unity serialises of them), all the state of the engine's own, references into the
+        /// hierarchy pointed at the copies.
         /// </summary>
         internal static GameObject Clone(GameObject source, Dictionary<object, object> map)
         {
@@ -260,7 +261,7 @@ namespace UnityEngine
             bool engineOwn = from.GetType().Assembly == typeof(Engine).Assembly;
             for (Type t = from.GetType(); t != typeof(Component); t = t.BaseType)
                 foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (engineOwn || (!field.IsInitOnly && (field.IsPublic || field.IsDefined(typeof(SerializeField)))))
+                    if (engineOwn || (!field.IsInitOnly && field.IsPublic))
                         field.SetValue(to, Map(field.GetValue(from), map));
         }
 

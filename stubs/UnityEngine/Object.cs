@@ -182,6 +182,4 @@ namespace UnityEngine
     {
         public HeaderAttribute(string header) { }
     }
-
-    public class SerializeField : Attribute { }
 }

@@ -61,7 +61,6 @@ namespace UnityEngine
         internal static void Unload() { values = null; }
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteAll() { Values.Clear(); }
         public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Values)); }
 
         public static int GetInt(string key, int defaultValue = 0)
