@@ -115,6 +115,8 @@ public class Host
     /// <summary>Presses a button or toggle wired to a public method of a component of the object.</summary>
     private static void Click(GameObject go, string method, string arg)
     {
+        if (!go.activeInHierarchy)
+            throw new ArgumentException(go.name + " is not shown");
         object[] args = arg == null ? new object[0] : new object[] { null };
         foreach (Component component in go.GetComponentsInChildren<Component>(true).Where(c => c.gameObject == go))
         {

@@ -14,7 +14,7 @@ namespace UnityEngine
         internal static readonly List<GameObject> pendingDestroy = new List<GameObject>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<string> log = new List<string>();
-        private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+        private static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
         private static int building;
         private static string sceneToLoad;
 
@@ -142,16 +142,16 @@ namespace UnityEngine
             c.wakeTime = c.routine.Current is WaitForSeconds wait ? Time.now + wait.seconds : 0;
         }
 
-        /// <summary>Calls a method with no parameters, public or not, found by name up the class chain.</summary>
+        /// <summary>Calls a method, public or not, found by name and parameter count up the class chain.</summary>
         public static void Call(object target, string name, params object[] args)
         {
             Type type = target.GetType();
-            if (!methods.TryGetValue((type, name), out MethodInfo method))
+            if (!methods.TryGetValue((type, name, args.Length), out MethodInfo method))
             {
                 for (Type t = type; t != null && method == null; t = t.BaseType)
                     method = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                         .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args.Length);
-                methods[(type, name)] = method;
+                methods[(type, name, args.Length)] = method;
             }
             try { method?.Invoke(target, args); }
             catch (TargetInvocationException e) { LogException(e.InnerException); }
