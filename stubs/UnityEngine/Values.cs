@@ -66,7 +66,6 @@ namespace UnityEngine
     {
         internal static double now;
         public static float deltaTime { get; internal set; }
-        public static float time { get { return (float)now; } }
     }
 
     public static class Debug
