@@ -13,7 +13,7 @@ using UnityEngine.UI;
 
 public class Host
 {
-    public const float FrameLength = 1f / 60;
+    private const float FrameLength = 1f / 60;
 
     public Host(string srcFolder, string dataFolder)
     {

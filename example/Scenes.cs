@@ -14,7 +14,7 @@ public static class Scenes
 
     private static GameObject tileRowPrefab, effectPrefab, musicItemPrefab;
 
-    public static GameObject Make(string name, Transform parent = null, float x = 0, float y = 0, float width = 0, float height = 0)
+    private static GameObject Make(string name, Transform parent = null, float x = 0, float y = 0, float width = 0, float height = 0)
     {
         var go = new GameObject(name);
         if (parent != null)
