@@ -169,7 +169,7 @@ public class Tile : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
         sizeOfTile = 1;
 
         objGradation.SetActive(false);
-        foreach (Image img in objGradation.GetComponentsInChildren<Image>())
+        foreach (Image img in objGradation.GetComponentsInChildren<Image>(true))
             img.color = white;
 
         objTextEffect.SetActive(false);

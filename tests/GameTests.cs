@@ -76,6 +76,17 @@ public class GameTests : HostTest
     }
 
     [Fact]
+    public void ALongTileBackFromThePoolHasAWhiteGradation()
+    {
+        StartGame();
+        Run("play 7", "frames 30");
+        Tile tile = Row(6).tiles.Single(t => t.objTextEffect.activeSelf);
+        SpawnString.Despawn(Row(6).gameObject);
+        tile.SetNoteData(new List<Note>(), true, 2, 0);
+        Assert.All(tile.objGradation.GetComponentsInChildren<UnityEngine.UI.Image>(true), img => Assert.Equal(Color.white, img.color));
+    }
+
+    [Fact]
     public void TiersGiveJewelsStarsAndCrownsATempoAndABackground()
     {
         StartGame();
