@@ -185,6 +185,12 @@ public class Host
     private static IEnumerable<string> Show(Transform t, string indent)
     {
         var line = new StringBuilder(indent + t.name + (t.gameObject.activeSelf ? "" : " (inactive)"));
+        Vector2 at = t.localPosition;
+        if (at.x != 0 || at.y != 0)
+            line.Append(" at " + at);
+        Toggle toggle = t.GetComponent<Toggle>();
+        if (toggle != null)
+            line.Append(toggle.isOn ? " on" : " off");
         foreach (Text text in t.gameObject.GetComponentsInChildren<Text>(true).Where(c => c.gameObject == t.gameObject))
             line.Append(" text=\"" + text.text + "\"");
         foreach (Image image in t.gameObject.GetComponentsInChildren<Image>(true).Where(c => c.gameObject == t.gameObject))
