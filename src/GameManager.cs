@@ -173,8 +173,9 @@ public class GameManager : MonoSingleton<GameManager>
 
 			GameObject eff = Instantiate(EffStarOn, ObjTierStar[tier].transform);
 			eff.transform.localPosition = Vector3.zero;
+			// Destroyed after a second even when bonus time stops this coroutine before then.
+			Destroy(eff, 1f);
 			yield return new WaitForSeconds(1f);
-			Destroy(eff);
 		}
 		else if(tier < 6)
 		{
@@ -187,8 +188,9 @@ public class GameManager : MonoSingleton<GameManager>
 
 			GameObject eff = Instantiate(EffCrownOn, ObjTierCrown[tier % 3].transform);
 			eff.transform.localPosition = Vector3.zero;
+			// Destroyed after a second even when bonus time stops this coroutine before then.
+			Destroy(eff, 1f);
 			yield return new WaitForSeconds(1f);
-			Destroy(eff);
 		}
 		yield return new WaitForSeconds(2f);
 		

@@ -28,6 +28,7 @@ public class TileRow : MonoBehaviour
         currentRow = row;
         isBonusTile = bonusTile;
         TileIndex = tileIndex;
+        longestTileSize = 1;
 
         for (int i = 0; i < tiles.Count; i++)
             tiles[i].ResetTile(this, currentRow);
@@ -42,8 +43,6 @@ public class TileRow : MonoBehaviour
             {
                 int chordRow = chords[i].Row;
                 tiles[chordRow].SetNoteData(chords[i].Notes, true, chords[i].SizeOfTile, TileIndex);
-                // longestTileSize is never reset, so a pooled row can carry a larger size over
-                // from earlier use.
                 longestTileSize = Mathf.Max(longestTileSize, chords[i].SizeOfTile);
             }
         }
@@ -88,8 +87,8 @@ public class TileRow : MonoBehaviour
             checkDestroyPos.y += height;
 
             // The row scrolled past the line while it still had targets: a missed tile ends the
-            // game.
-            if (MonoSingleton<GameManager>.Inst.tileRowContainer.parent.position.y > transform.TransformPoint(checkDestroyPos).y && enabledTileCount > 0)
+            // game, once, as a stopped game is not failed again.
+            if (MonoSingleton<GameManager>.Inst.tileRowContainer.parent.position.y > transform.TransformPoint(checkDestroyPos).y && enabledTileCount > 0 && MonoSingleton<GameManager>.Inst.isPlaying)
             {
                 Vector3 gap = MonoSingleton<GameManager>.Inst.ImgBG.transform.position - transform.position;
                 MonoSingleton<GameManager>.Inst.tileRowContainer.transform.DOLocalMoveY(MonoSingleton<GameManager>.Inst.tileRowContainer.transform.localPosition.y + transform.InverseTransformVector(gap).y, 0.5f);

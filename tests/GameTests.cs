@@ -180,6 +180,13 @@ public class GameTests : HostTest
         Run("frames 120");
         Assert.True(Find("PopupManager/PopupGameResult").activeSelf);
         Assert.False(Find("PopupManager/PopupContinueGame").activeSelf);
+
+        // At a high tempo the missed row is still past the line in the frame after it ends the
+        // game; a stopped game is not failed again.
+        Restart();
+        Run("frames 1", PlaySong, "frames 2", "start", "play 316");
+        log = Run("frames 30");
+        Assert.Single(log.Split('\n'), line => line == "play C1");
     }
 
     [Fact]

@@ -44,6 +44,20 @@ namespace UnityEngine
                 Engine.pendingDestroy.Add(go);
         }
 
+        /// <summary>Destroys the object after the given game time, whatever becomes of the caller.</summary>
+        public static void Destroy(Object obj, float t)
+        {
+            var delay = new Coroutine { routine = DestroyAfter(obj, t) };
+            Engine.coroutines.Add(delay);
+            Engine.Step(delay);
+        }
+
+        private static IEnumerator DestroyAfter(Object obj, float t)
+        {
+            yield return new WaitForSeconds(t);
+            Destroy(obj);
+        }
+
         public static void DontDestroyOnLoad(Object obj)
         {
             GameObject go = obj as GameObject ?? ((Component)obj).gameObject;
