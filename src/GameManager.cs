@@ -285,7 +285,7 @@ public class GameManager : MonoSingleton<GameManager>
 	}
 
 	private void ResetData()
-	{;
+	{
 		currentTime = 0;
 		createdNoteRow = 0;
 
