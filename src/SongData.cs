@@ -119,8 +119,8 @@ public class SongData : MonoSingleton<SongData>
 		{
 			data.Add(music.playCount);
 		}
-		int[] listHighestScore = data.ToArray();
+		int[] listPlayCount = data.ToArray();
 
-		PlayerPrefsX.SetIntArray(KEY_LIST_PLAY_COUNT, listHighestScore);
+		PlayerPrefsX.SetIntArray(KEY_LIST_PLAY_COUNT, listPlayCount);
 	}
 }
